@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Inspector pairing of an entity type with a count.
+/// </summary>
+[Serializable]
+public class EntityAmount
+{
+    public EntitySO entity;
+    public int amount;
+}

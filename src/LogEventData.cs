@@ -1,0 +1,5 @@
+public class LogEventData
+{
+    public Tile entity;
+    public string logMessage;
+}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class Utils
 {
-	public static List<T> Shuffle<T>(List<T> list)
+	public static List<T> Shuffle<T>(this List<T> list)
 	{
 		// Fisher–Yates shuffle in place: index i swaps with a random index in [i, Count). The same
 		// list is returned.
@@ -17,7 +17,7 @@ public static class Utils
 		}
 		return list;
 	}
-	public static List<T> Shuffle<T>(List<T> list, System.Random rng)
+	public static List<T> Shuffle<T>(this List<T> list, System.Random rng)
 	{
 		for (int i = 0; i < list.Count - 1; i++)
 		{

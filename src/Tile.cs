@@ -124,7 +124,7 @@ public class Tile : MonoBehaviour
         // Logic names a type resolved by reflection and built with this tile as constructor
         // argument; a name that does not resolve makes Type.GetType return null and CreateInstance
         // throw.
-        if (entitySO && !string.IsNullOrEmpty(entitySO.logic)) logic = Activator.CreateInstance(Type.GetType(entityData.logic), this) as EntityLogic;
+        if (entitySO && !string.IsNullOrEmpty(entitySO.logic)) logic = Activator.CreateInstance(Type.GetType(entityData.logic), new object[] { this }) as EntityLogic;
         else logic = null;
         UpdateLandOnTileEffect();
         UpdateDisplay();

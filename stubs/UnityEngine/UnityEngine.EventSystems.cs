@@ -91,7 +91,16 @@ namespace UnityEngine.EventSystems
                 return false;
             var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
             foreach (var handler in handlers)
-                functor(handler, eventData);
+            {
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             return handlers.Count > 0;
         }
 

@@ -26,8 +26,8 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        /// <summary> The number of listeners, as the inspector would show them. </summary>
-        public int GetListenerCount() { return calls.Count; }
+        /// <summary> Host wiring: a call to a method without arguments, as a scene file's persistent call. </summary>
+        public void AddPersistentListener(UnityAction call) { calls.Add(call); }
     }
 
     [Serializable]
@@ -52,7 +52,12 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (var call in calls.ToList())
-                ((UnityAction<T0>)call)(arg0);
+            {
+                if (call is UnityAction<T0> action)
+                    action(arg0);
+                else
+                    ((UnityAction)call)();
+            }
         }
     }
 }

@@ -17,13 +17,15 @@ public static class Host
 {
     public const float FrameTime = 1f / 30f;
     public const float SettleSeconds = 3f;
+    /// <summary> Full-screen panels, topmost first: while one is open, pointer events reach only what it holds. </summary>
+    private static readonly string[] overlays = { "Settings", "Pause Menu", "Game Over", "Game Win", "Start Of Level", "New Game Overlay" };
     private static GameObject hovered;
     private static int soundsShown;
 
     public static void Main()
     {
         Start();
-        Console.WriteLine(Render());
+        Console.WriteLine(Render() + Environment.NewLine);
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {
@@ -31,7 +33,7 @@ public static class Host
                 continue;
             Console.WriteLine("> " + line.Trim());
             var error = Execute(line);
-            Console.WriteLine(error ?? Render());
+            Console.WriteLine((error ?? Render()) + Environment.NewLine);
         }
     }
 
@@ -49,6 +51,10 @@ public static class Host
         var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         var verb = parts[0].ToLowerInvariant();
         var argument = parts.Length > 1 ? parts[1].Trim() : "";
+        var overlay = overlays.Select(o => ActiveObjects().FirstOrDefault(go => go.name == o && !go.GetComponent<Button>())).FirstOrDefault(go => go != null);
+        var pointed = verb == "click" || verb == "right" ? Find<IPointerClickHandler>(argument) : verb == "hover" ? Find<IPointerEnterHandler>(argument) : verb == "drag" && argument.Contains(' ') ? Find<IPointerUpHandler>(argument.Substring(0, argument.LastIndexOf(' ')).Trim()) : null;
+        if (overlay && pointed && !pointed.transform.IsChildOf(overlay.transform))
+            return "'" + argument + "' is behind the open " + overlay.name + ".";
         switch (verb)
         {
             case "click":
@@ -185,6 +191,8 @@ public static class Host
             screen.AppendLine($"{indent}<{go.name}: {slider.value:0.##}>");
             return;
         }
+        if (go.GetComponent<TitleScreenGridAnimator>())
+            screen.AppendLine(indent + "Title grid: " + string.Concat(go.transform.Cast<Transform>().Select(t => t.GetComponent<Animation>().isPlaying ? '*' : '#')));
         var text = go.GetComponent<TextMeshProUGUI>();
         if (text && text.enabled && Strip(text.text).Length > 0)
             screen.AppendLine(indent + Strip(text.text));

@@ -270,6 +270,14 @@ namespace UnityEngine
                 Engine.roots.Add(gameObject);
         }
 
+        public bool IsChildOf(Transform ancestor)
+        {
+            for (var t = this; t != null; t = t.parent)
+                if (t == ancestor)
+                    return true;
+            return false;
+        }
+
         public Transform GetChild(int index)
         {
             return children[index];

@@ -284,10 +284,10 @@ public static class Host
 
     private static string Strip(string text)
     {
-        return Regex.Replace(Regex.Replace(text, "<sprite name=([^>]*)>", ""), "<[^>]*>", "").Trim();
+        return Regex.Replace(Regex.Replace(text, "<[^>]*>", ""), @"\s+", " ").Trim();
     }
 
-    private static IEnumerable<GameObject> ActiveObjects()
+    public static IEnumerable<GameObject> ActiveObjects()
     {
         return Engine.rootObjects.ToList().Where(r => r.activeInHierarchy).SelectMany(Descendants).Where(go => go.activeInHierarchy);
     }

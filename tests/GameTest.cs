@@ -73,13 +73,17 @@ public abstract class GameTest : IDisposable
         Do("click Continue");
     }
 
-    /// <summary> Fires the first probe at a corner, then empties the field so a test can place entities. </summary>
+    /// <summary>
+    /// Fires the first probe at a corner, then empties the field but for three mines that shut the
+    /// corner tile 9,9 in, so the level can't be completed while a test places entities.
+    /// </summary>
     protected static void ClearedField()
     {
         Do("click 0,0");
         foreach (var t in Field.GetTiles())
             t.ResetTile();
-        Host.RunFrames(0.1f);
+        foreach (var (x, y) in new[] { (8, 8), (8, 9), (9, 8) })
+            Place(x, y, "Mine");
     }
 
     protected static void Place(int x, int y, string entity)

@@ -190,8 +190,6 @@ public class RunTests : GameTest
         var analyzer = Gear.GetEquipment<Ability_Analyzer>();
         Assert.Equal("Can't be used before first shot", analyzer.cActionText);
         ClearedField();
-        foreach (var (x, y) in new[] { (8, 8), (8, 9), (9, 8) })
-            Place(x, y, "Mine");
         Place(2, 7, "Cryomine");
 
         Do("click Analyzer");

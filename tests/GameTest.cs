@@ -64,10 +64,15 @@ public abstract class GameTest : IDisposable
     /// <summary> Continues a saved run at the level's start, with these upgrades owned. </summary>
     protected static void ContinueAt(int level, int probes, params string[] upgrades)
     {
+        ContinueAt(level, probes, false, upgrades);
+    }
+
+    protected static void ContinueAt(int level, int probes, bool onMenu, params string[] upgrades)
+    {
         var run = Resources.Load<RunSO>("RunDefinitions/Standard");
         var owned = upgrades.Select(u => Resources.Load<UpgradeSO>("Upgrades/" + u)).ToList();
         using (var file = File.Create(SaveData.filePath))
-            new BinaryFormatter().Serialize(file, new SaveData(new RunData(run, level, false, probes, 11, owned, new List<UpgradeSO>())));
+            new BinaryFormatter().Serialize(file, new SaveData(new RunData(run, level, onMenu, probes, 11, owned, new List<UpgradeSO>())));
         SceneManager.LoadScene(0);
         Host.RunFrames(0.1f);
         Do("click Continue");
@@ -90,6 +95,12 @@ public abstract class GameTest : IDisposable
     {
         Tile(x, y).SetEntitySO(Resources.Load<EntitySO>("Entities/" + entity));
         Host.RunFrames(0.1f);
+    }
+
+    protected static string Radar(Tile t)
+    {
+        var radar = t.transform.Find("Radar").GetComponent<TextMeshProUGUI>();
+        return radar.enabled ? radar.text : "";
     }
 
     protected static int Revealed() { return Field.GetTiles().Count(t => t.IsRevealed()); }

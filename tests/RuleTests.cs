@@ -7,11 +7,7 @@ using Xunit;
 
 public class RuleTests : GameTest
 {
-    private static string Radar(int x, int y)
-    {
-        var radar = Tile(x, y).transform.Find("Radar").GetComponent<TextMeshProUGUI>();
-        return radar.enabled ? radar.text : "";
-    }
+    private static string Radar(int x, int y) { return Radar(Tile(x, y)); }
 
     [Fact]
     public void RangePatternsReachTheRightTiles()

@@ -10,12 +10,6 @@ public class RunTests : GameTest
 {
     private static Tile Covered(bool mine) { return Field.GetTiles().First(t => !t.IsRevealed() && t.IsMine() == mine); }
 
-    private static string Radar(Tile t)
-    {
-        var radar = t.transform.Find("Radar").GetComponent<TextMeshProUGUI>();
-        return radar.enabled ? radar.text : "";
-    }
-
     /// <summary> Probes every safe tile until the level-complete screen has come and gone. </summary>
     private static void ClearLevel()
     {
@@ -44,12 +38,7 @@ public class RunTests : GameTest
     [Fact]
     public void DefaultUpgradeAddsProbesOnALevelWithoutOffers()
     {
-        var run = Resources.Load<RunSO>("RunDefinitions/Standard");
-        using (var file = File.Create(SaveData.filePath))
-            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new SaveData(new RunData(run, 3, true, 2, 5, new System.Collections.Generic.List<UpgradeSO>(), new System.Collections.Generic.List<UpgradeSO>())));
-        SceneManager.LoadScene(0);
-        Host.RunFrames(0.1f);
-        Do("click Continue");
+        ContinueAt(3, 2, true);
         Assert.Equal(new[] { "Extra Probes" }, Offers());
         Do("click Extra Probes");
         Assert.Equal(4, Game.GetProbeCount());

@@ -25,6 +25,7 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            Time.frameCount++;
             SceneManagement.SceneManager.LoadPending();
 
             RunStarts();

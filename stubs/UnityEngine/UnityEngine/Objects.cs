@@ -429,6 +429,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private float resumeTime;
+        private int resumeFrame;
         private Coroutine waitingFor;
         internal bool done;
 
@@ -440,7 +441,7 @@ namespace UnityEngine
 
         internal void Advance()
         {
-            if (done || Time.time < resumeTime || (waitingFor != null && !waitingFor.done))
+            if (done || Time.time < resumeTime || Time.frameCount < resumeFrame || (waitingFor != null && !waitingFor.done))
                 return;
             waitingFor = null;
             while (stack.Count > 0 && !done)
@@ -474,7 +475,7 @@ namespace UnityEngine
                         waitingFor = other;
                         return;
                     default:
-                        resumeTime = Time.time + 1e-6f;
+                        resumeFrame = Time.frameCount + 1;
                         return;
                 }
             }

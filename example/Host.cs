@@ -186,6 +186,11 @@ public static class Host
             screen.AppendLine($"{indent}[{label}]{(blocked ? " (can't click)" : "")}{(rest.Length > 0 ? "  " + rest : "")}");
             return;
         }
+        if (go.GetComponent<EquipmentButton>())
+        {
+            screen.AppendLine($"{indent}{go.name}  {string.Join("  ", TextsIn(go))}".TrimEnd());
+            return;
+        }
         if (slider)
         {
             screen.AppendLine($"{indent}<{go.name}: {slider.value:0.##}>");

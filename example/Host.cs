@@ -59,20 +59,18 @@ public static class Host
         {
             case "click":
             case "right":
-                var clicked = Find<IPointerClickHandler>(argument);
-                if (clicked == null)
+                if (pointed == null)
                     return "No clickable object named '" + argument + "'.";
                 var button = verb == "click" ? PointerEventData.InputButton.Left : PointerEventData.InputButton.Right;
-                ExecuteEvents.Execute(clicked, new PointerEventData { button = button }, ExecuteEvents.pointerClickHandler);
+                ExecuteEvents.Execute(pointed, new PointerEventData { button = button }, ExecuteEvents.pointerClickHandler);
                 break;
             case "hover":
-                var target = Find<IPointerEnterHandler>(argument);
-                if (target == null)
+                if (pointed == null)
                     return "No object named '" + argument + "' reacts to hovering.";
-                if (hovered && hovered != target)
+                if (hovered && hovered != pointed)
                     ExecuteEvents.Execute(hovered, new PointerEventData(), ExecuteEvents.pointerExitHandler);
-                hovered = target;
-                ExecuteEvents.Execute(target, new PointerEventData(), ExecuteEvents.pointerEnterHandler);
+                hovered = pointed;
+                ExecuteEvents.Execute(pointed, new PointerEventData(), ExecuteEvents.pointerEnterHandler);
                 break;
             case "key":
                 if (!Enum.TryParse(argument, true, out KeyCode key))
@@ -88,12 +86,11 @@ public static class Host
                 int split = argument.LastIndexOf(' ');
                 if (split < 0 || !float.TryParse(argument.Substring(split + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
                     return "drag takes a slider's name and a value, such as: drag Music Volume 0.5";
-                var sliderObject = Find<IPointerUpHandler>(argument.Substring(0, split).Trim());
-                var slider = sliderObject ? sliderObject.GetComponent<Slider>() : null;
+                var slider = pointed ? pointed.GetComponent<Slider>() : null;
                 if (!slider)
                     return "No slider named '" + argument.Substring(0, split).Trim() + "'.";
                 slider.value = value;
-                ExecuteEvents.Execute(sliderObject, new PointerEventData(), ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(pointed, new PointerEventData(), ExecuteEvents.pointerUpHandler);
                 break;
             case "wait":
                 if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)

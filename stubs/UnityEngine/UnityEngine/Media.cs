@@ -144,8 +144,6 @@ namespace UnityEngine
             return Begin(clips[index]);
         }
 
-        public void Stop() { playing = null; }
-
         private bool Begin(AnimationClip target)
         {
             if (target == null || !isActiveAndEnabled)

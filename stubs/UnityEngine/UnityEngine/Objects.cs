@@ -58,11 +58,6 @@ namespace UnityEngine
             return name + " (" + GetType().Name + ")";
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (IsNull(original))
@@ -137,9 +132,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var requiredType in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
-                    if (requiredType != null && GetComponent(requiredType) == null)
-                        AddComponent(requiredType);
+                if (GetComponent(required.m_Type0) == null)
+                    AddComponent(required.m_Type0);
 
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
@@ -221,7 +215,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
@@ -430,7 +423,6 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private float resumeTime;
         private int resumeFrame;
-        private Coroutine waitingFor;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -441,9 +433,8 @@ namespace UnityEngine
 
         internal void Advance()
         {
-            if (done || Time.time < resumeTime || Time.frameCount < resumeFrame || (waitingFor != null && !waitingFor.done))
+            if (done || Time.time < resumeTime || Time.frameCount < resumeFrame)
                 return;
-            waitingFor = null;
             while (stack.Count > 0 && !done)
             {
                 var top = stack.Peek();
@@ -470,9 +461,6 @@ namespace UnityEngine
                         continue;
                     case WaitForSeconds wait:
                         resumeTime = Time.time + wait.seconds;
-                        return;
-                    case Coroutine other:
-                        waitingFor = other;
                         return;
                     default:
                         resumeFrame = Time.frameCount + 1;

@@ -216,15 +216,6 @@ namespace UnityEngine
         internal static Object Instantiate(Object original, Transform parent)
         {
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            if (original is ScriptableObject asset)
-            {
-                var copy = ScriptableObject.CreateInstance(asset.GetType());
-                foreach (var f in Serializer.GetFields(asset.GetType()))
-                    f.SetValue(copy, Serializer.Copy(f.GetValue(asset), map));
-                copy.name = asset.name + "(Clone)";
-                return copy;
-            }
-
             var source = original as GameObject ?? ((Component)original).gameObject;
             var pairs = new List<(Component source, Component clone)>();
             var root = Mirror(source, map, pairs);

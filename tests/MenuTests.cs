@@ -38,6 +38,7 @@ public class MenuTests : GameTest
         Do("key Escape");
         Do("click Main Menu");
         Do("click Continue");
+        Assert.Empty(Offers());
         Assert.Equal(offers[1], Game.GetOwnedUpgrades().Single().upgradeName);
     }
 
@@ -56,16 +57,19 @@ public class MenuTests : GameTest
         Do("drag Music Volume 0.8");
         Do("click Fullscreen");
         Do("click Facecam Area");
+        Do("click Facecam Area");
         Assert.DoesNotContain("[Close]", Do("key Escape"));
 
         Engine.Reset();
         Application.persistentDataPath = Application.persistentDataPath;
+        Screen.fullScreen = false;
+        typeof(SettingsMenu).GetProperty(nameof(SettingsMenu.facecamAreaOn)).SetValue(null, false);
         Host.Start();
         Assert.False(AudioManager.isAudioOn);
         Assert.Equal(0.8f, AudioManager.baseMusicVolume);
         Assert.True(Screen.fullScreen);
         Do("click Settings");
-        Assert.False(SettingsMenu.facecamAreaOn);
+        Assert.True(SettingsMenu.facecamAreaOn);
         Assert.Contains("[Audio: off]", Do("click Close") + Do("click Settings"));
     }
 

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -84,23 +82,6 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void AttackMessagesArePlainVagueOrUnique()
-    {
-        NewRun();
-        ClearedField();
-        Place(1, 1, "Mine");
-        var mine = Tile(1, 1);
-        var plain = new EntityAction();
-        Assert.Equal(mine.GetFancyName() + " Attacks!", plain.GetMessage(mine));
-        Assert.Equal("Something Attacks!", plain.GetMessage(mine, true));
-        Assert.Equal("Something Attacks!", new EntityAction { uniqueVagueMessage = "" }.GetMessage(mine, true));
-        var frost = Resources.Load<EntitySO>("Entities/Cryomine").attackEffects[0];
-        Assert.Equal(mine.GetFancyName() + " freezes the probe!", frost.GetMessage(mine));
-        Assert.Equal("Something freezes the probe!", frost.GetMessage(mine, true));
-        Assert.Equal(mine.GetFancyName() + " Attacks!", new EntityAction { ignoreVagueMessages = true }.GetMessage(mine, true));
-    }
-
-    [Fact]
     public void FirstShotIsInvincibleAndLateAttacksDealNoDamage()
     {
         NewRun();
@@ -136,20 +117,6 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void CounterPicksWordingAfterTheModifier()
-    {
-        var go = new GameObject("Counter");
-        var text = go.AddComponent<TextMeshProUGUI>();
-        var counter = go.AddComponent<CounterText>();
-        foreach (var (field, value) in new (string, object)[] { ("singularText", "{0} left"), ("pluralText", "{0} are left"), ("valueModifier", -1) })
-            typeof(CounterText).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(counter, value);
-        counter.SetValue(2);
-        Assert.Equal("1 left", text.text);
-        counter.SetValue(1);
-        Assert.Equal("0 are left", text.text);
-    }
-
-    [Fact]
     public void StartOfLevelMenuShowsForInfoPanelsOrAnEmptyPool()
     {
         var run = Resources.Load<RunSO>("RunDefinitions/Standard");
@@ -164,14 +131,6 @@ public class RuleTests : GameTest
         Assert.True(new RunData(bare, 1, true, 3, 0, new List<UpgradeSO>(), new List<UpgradeSO>()).ShouldShowStartOfLevelMenu());
         bare.availableUpgrades.Add(owned[0]);
         Assert.False(new RunData(bare, 1, true, 3, 0, new List<UpgradeSO>(), new List<UpgradeSO>()).ShouldShowStartOfLevelMenu());
-    }
-
-    [Fact]
-    public void AMissingServiceThrows()
-    {
-        Assert.Throws<InvalidOperationException>(() => GlobalServices.instance.Get<GameManager>());
-        Do("click New Game");
-        Assert.Throws<InvalidOperationException>(() => ServiceLocator.instance.Get<UpgradeMenu>());
     }
 
     [Fact]

@@ -76,14 +76,17 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void LandingOnAStructureIsInvincible()
+    public void AttacksResolveByPriorityAndLandingOnAStructureIsInvincible()
     {
         NewRun();
         ClearedField();
         Place(5, 3, "Cryomine");
         Place(5, 4, "Battery");
+        Place(0, 4, "Mortar");
+        Do("click 0,3");
+        Do("click 0,5");
         Do("click 5,4");
-        Assert.Contains(Log(), l => l.Contains("freezes the probe"));
+        Assert.Matches("fires a shell![\\s\\S]*freezes the probe", string.Join("\n", Log()));
         Assert.Contains(Log(), l => l.Contains("Probe recovered."));
         Assert.Equal(3, Game.GetProbeCount());
     }
@@ -158,10 +161,12 @@ public class RunTests : GameTest
         for (int x = 0; x < 5; x++)
         {
             Place(x * 2, 2, "Mine");
+            if (x == 4)
+                Place(8, 4, "Cryomine");
             Do("click " + x * 2 + ",2");
-            Assert.Contains(Log(), l => l.Contains("Probe recovered."));
+            Assert.Contains(Log(), l => l.Contains(x < 4 ? "Probe recovered." : "Probe destroyed!"));
         }
-        Assert.Equal(3, Game.GetProbeCount());
+        Assert.Equal(2, Game.GetProbeCount());
         Assert.IsType<ProbeType_Normal>(Gear.probe.activeProbeType);
 
         Do("click Stealth");
@@ -212,8 +217,10 @@ public class RunTests : GameTest
     public void LevelsFollowUntilTheWinAndEndlessGoesOn()
     {
         ContinueAt(1, 30);
+        var seed = Game.cRunData.cLevelGenSeed;
         ClearLevel();
         Assert.Equal(2, Game.cRunData.cLevel);
+        Assert.NotEqual(seed, Game.cRunData.cLevelGenSeed);
         Assert.Equal(3, Offers().Count);
 
         ContinueAt(5, 30);

@@ -88,7 +88,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -127,26 +126,16 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
-
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public float value
         {
             get { return m_Value; }
             set
             {
-                var clamped = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                if (clamped == m_Value)
-                    return;
-                m_Value = clamped;
-                m_OnValueChanged.Invoke(clamped);
+                m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue);
             }
         }
 

@@ -107,15 +107,8 @@ namespace UnityEngine
         private float playTime;
         private int playCount;
 
-        public AnimationClip clip
-        {
-            get { return m_Clip; }
-            set { m_Clip = value; }
-        }
-
         public bool playAutomatically
         {
-            get { return m_PlayAutomatically; }
             set { m_PlayAutomatically = value; }
         }
 
@@ -128,8 +121,6 @@ namespace UnityEngine
             if (m_Clip == null)
                 m_Clip = clip;
         }
-
-        public bool Play() { return Play(PlayMode.StopSameLayer); }
 
         public bool Play(PlayMode mode) { return Begin(m_Clip); }
 
@@ -177,7 +168,7 @@ namespace UnityEngine
         internal override void OnEngineEnable()
         {
             if (m_PlayAutomatically)
-                Play();
+                Begin(m_Clip);
         }
 
         internal override void OnEngineDisable(bool deactivated) { playing = null; }

@@ -133,10 +133,7 @@ namespace UnityEngine.UI
         public float value
         {
             get { return m_Value; }
-            set
-            {
-                m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-            }
+            set { SetValueWithoutNotify(value); }
         }
 
         public void SetValueWithoutNotify(float input) { m_Value = Mathf.Clamp(input, m_MinValue, m_MaxValue); }

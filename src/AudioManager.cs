@@ -127,7 +127,7 @@ public class AudioManager : MonoBehaviour, IService
 		{
 			musicAudioSource.volume = GetAdjustedMusicVolume();
 			// Moves to the next track 2.5 s before the clip ends, so the fade overlaps the tail.
-			if (musicAudioSource.time > musicAudioSource.clip.length - 2.5f && musicTracks.Count > 0)
+			if ((!musicAudioSource.clip || musicAudioSource.time > musicAudioSource.clip.length - 2.5f) && musicTracks.Count > 0)
 			{
 				NextTrack();
 			}

@@ -9,6 +9,7 @@ public class CryomineLogic : EntityLogic
     RadarData inactiveRadarData;
     EntityAction inactiveAttackData;
     private bool cryoActive = true;
+    private readonly UnityEngine.Events.UnityAction onRecyclingListener;
 
     public CryomineLogic(Tile tile) : base(tile)
     {
@@ -16,7 +17,8 @@ public class CryomineLogic : EntityLogic
         minefield.onStructureDestroyed += OnAnyStructureDestroyedOrRemoved;
         // Recycling also changes entity counts, so it triggers the same check with no destroyed
         // tile.
-        minefield.onRecycling += () => OnAnyStructureDestroyedOrRemoved();
+        onRecyclingListener = () => OnAnyStructureDestroyedOrRemoved();
+        minefield.onRecycling += onRecyclingListener;
 
         inactiveRadarData = new RadarData() { amount = 1 };
         inactiveAttackData = new EntityAction() { pattern = RangePattern.NONE };
@@ -33,7 +35,7 @@ public class CryomineLogic : EntityLogic
         if (ServiceLocator.instance && ServiceLocator.instance.Get<Minefield>())
         {
             var minefield1 = ServiceLocator.instance.Get<Minefield>();
-            minefield1.onRecycling -= () => OnAnyStructureDestroyedOrRemoved();
+            minefield1.onRecycling -= onRecyclingListener;
         }
     }
 

@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System;
 
@@ -329,9 +330,17 @@ public class GameManager : MonoBehaviour, IService
         if (!File.Exists(SaveData.filePath))
             return false;
 
-        BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(SaveData.filePath, FileMode.Open);
-        SaveData data = (SaveData)bf.Deserialize(file);
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder() };
+        using FileStream file = File.Open(SaveData.filePath, FileMode.Open);
+        SaveData data;
+        try
+        {
+            data = (SaveData)bf.Deserialize(file);
+        }
+        catch (SerializationException)
+        {
+            return false;
+        }
         file.Close();
 
         cRunData = data.GetRunData();

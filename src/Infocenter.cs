@@ -87,7 +87,7 @@ public class Infocenter : MonoBehaviour, IService
         structsTitle.SetActive(entities.Exists(x => x.entity.entityType == EntityType.STRUCTURE));
         foreach (var e in entities)
         {
-            GetOrAddEntry(e.entity, e.amount);
+            GetOrAddEntry(e.entity).AddAmount(e.amount);
             if (e.entity.entityToSpawnOnAdjacentTiles != null)
                 GetOrAddEntry(e.entity.entityToSpawnOnAdjacentTiles).AddAmount(8 * e.amount);
         }

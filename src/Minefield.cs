@@ -451,8 +451,8 @@ public class Minefield : MonoBehaviour, IService
 
     public bool IsTileInRange(Tile origin, Tile target, RangePattern pattern, int range = 0)
     {
-        // A tile is never in range of itself, so the SELF case below always returns false.
-        if (origin == target) return false;
+        // A tile is never in range of itself, except for the SELF pattern.
+        if (origin == target) return pattern == RangePattern.SELF;
         return pattern switch
         {
             RangePattern.NONE => false,

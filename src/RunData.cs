@@ -70,8 +70,8 @@ public class RunData
     {
         var level = GetCurrentLevel();
         // The menu shows when the level has an info panel, or when it offers upgrades and the pool
-        // is empty.
-        return level != null && (level.infoPanel != null || level.hasUpgrades && GetCurrentUpgradePool().Count == 0);
+        // still holds some.
+        return level != null && (level.infoPanel != null || level.hasUpgrades && GetCurrentUpgradePool().Count > 0);
     }
 
     public List<UpgradeSO> GetShopUpgrades()

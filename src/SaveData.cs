@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using UnityEngine;
 
 [Serializable]
@@ -45,5 +46,18 @@ public class SaveData
 
         return new RunData(Resources.Load<RunSO>("RunDefinitions/" + runDefinitionID), level, onStartOfLevelMenu,
                            probes, levelGenSeed, ownedUpgrades, shopUpgrades);
+    }
+}
+
+/// <summary> Lets a save file hold only the types that SaveData is made of. </summary>
+public class SaveDataBinder : SerializationBinder
+{
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        if (typeName == typeof(SaveData).FullName)
+            return typeof(SaveData);
+        if (typeName.StartsWith("System.Collections.Generic.List`1[[System.String,"))
+            return typeof(List<string>);
+        throw new SerializationException("A save file can't hold " + typeName);
     }
 }

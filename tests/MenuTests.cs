@@ -40,6 +40,12 @@ public class MenuTests : GameTest
         Do("click Continue");
         Assert.Empty(Offers());
         Assert.Equal(offers[1], Game.GetOwnedUpgrades().Single().upgradeName);
+
+        Do("key Escape");
+        Do("click Main Menu");
+        File.WriteAllBytes(SaveData.filePath, File.ReadAllBytes(SaveData.filePath).Take(100).ToArray());
+        Do("click Continue");
+        Assert.Equal((1, 3, 3), (Game.cRunData.cLevel, Game.GetProbeCount(), Offers().Count));
     }
 
     [Fact]

@@ -13,6 +13,7 @@ public class RuleTests : GameTest
         Do("click New Game");
         var o = Tile(4, 4);
         Assert.False(Field.IsTileInRange(o, o, RangePattern.EVERYWHERE));
+        Assert.True(Field.IsTileInRange(o, o, RangePattern.SELF));
         Assert.False(Field.IsTileInRange(o, Tile(4, 5), RangePattern.NONE));
         Assert.True(Field.IsTileInRange(o, Tile(0, 9), RangePattern.EVERYWHERE));
         Assert.True(Field.IsTileInRange(o, Tile(6, 2), RangePattern.SQUARE, 2));
@@ -117,7 +118,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void StartOfLevelMenuShowsForInfoPanelsOrAnEmptyPool()
+    public void StartOfLevelMenuShowsForInfoPanelsOrUpgradesInThePool()
     {
         var run = Resources.Load<RunSO>("RunDefinitions/Standard");
         var owned = run.availableUpgrades.Take(2).ToList();
@@ -128,9 +129,9 @@ public class RuleTests : GameTest
 
         var bare = ScriptableObject.CreateInstance<RunSO>();
         bare.levels.Add(new Level { levelNum = 1, hasUpgrades = true });
-        Assert.True(new RunData(bare, 1, true, 3, 0, new List<UpgradeSO>(), new List<UpgradeSO>()).ShouldShowStartOfLevelMenu());
-        bare.availableUpgrades.Add(owned[0]);
         Assert.False(new RunData(bare, 1, true, 3, 0, new List<UpgradeSO>(), new List<UpgradeSO>()).ShouldShowStartOfLevelMenu());
+        bare.availableUpgrades.Add(owned[0]);
+        Assert.True(new RunData(bare, 1, true, 3, 0, new List<UpgradeSO>(), new List<UpgradeSO>()).ShouldShowStartOfLevelMenu());
     }
 
     [Fact]

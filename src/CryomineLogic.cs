@@ -34,8 +34,8 @@ public class CryomineLogic : EntityLogic
 
         if (ServiceLocator.instance && ServiceLocator.instance.Get<Minefield>())
         {
-            var minefield1 = ServiceLocator.instance.Get<Minefield>();
-            minefield1.onRecycling -= onRecyclingListener;
+            var minefield = ServiceLocator.instance.Get<Minefield>();
+            minefield.onRecycling -= onRecyclingListener;
         }
     }
 

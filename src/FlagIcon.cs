@@ -8,11 +8,11 @@ public class FlagIcon : MonoBehaviour
 {
     private void Start()
     {
-        var eventtype = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
-        eventtype.callback.AddListener((x) => SetFlagIcon());
+        var pointerClickEntry = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+        pointerClickEntry.callback.AddListener((x) => SetFlagIcon());
 
         // Requires an EventTrigger component; the click listener is added at runtime.
-        GetComponent<EventTrigger>().triggers.Add(eventtype);
+        GetComponent<EventTrigger>().triggers.Add(pointerClickEntry);
     }
 
     private void SetFlagIcon()

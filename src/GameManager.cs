@@ -277,8 +277,8 @@ public class GameManager : MonoBehaviour, IService
 
     public int GetFreeDisarmCount()
     {
-        var x = ServiceLocator.instance.Get<Minefield>().initialEntityAmounts.FirstOrDefault(x => x.entity.entityName == "Ultimine");
-        return x == null ? 0 : x.amount;
+        var ultimineAmount = ServiceLocator.instance.Get<Minefield>().initialEntityAmounts.FirstOrDefault(x => x.entity.entityName == "Ultimine");
+        return ultimineAmount == null ? 0 : ultimineAmount.amount;
     }
     #endregion
 

@@ -389,10 +389,10 @@ public class Tile : MonoBehaviour
         if (!IsActive(true)) return;
         if (radarEffect.reducedByAdvRadar && ServiceLocator.instance.Get<GameManager>().HasUpgrade("Advanced Radar"))
         {
-            var tilesAfter = ServiceLocator.instance.Get<Minefield>().GetCardinalTiles(this);
+            var cardinalTiles = ServiceLocator.instance.Get<Minefield>().GetCardinalTiles(this);
             // With Advanced Radar, diagonal neighbours get the amount but not the special symbol;
             // only cardinal ones show it.
-            foreach (var t in adjacentTiles) t.AddEffectToRadarDisplay(radarEffect, !tilesAfter.Contains(t));
+            foreach (var t in adjacentTiles) t.AddEffectToRadarDisplay(radarEffect, !cardinalTiles.Contains(t));
         }
         else
         {

@@ -119,11 +119,11 @@ public class Tool_Probe : Tool
 		// "Action": Perform entity actions that occur when you launch a probe
 		List<(Tile, EntityAction)> hypersonicAttacks = attacks.Where(x => x.Item2.isHypersonic).ToList();
 		// Hypersonic attacks resolve before the tile is revealed, whatever their priority.
-		foreach ((Tile, EntityAction) forgeAttack in hypersonicAttacks)
+		foreach ((Tile, EntityAction) attack in hypersonicAttacks)
 		{
-			Tile forgeTile = forgeAttack.Item1;
-			EntityAction forgeEntity = forgeAttack.Item2;
-			yield return forgeEntity.ResolveEntityAction(forgeTile, t, x => damageTaken += x); ;
+			Tile entityTile = attack.Item1;
+			EntityAction entityAction = attack.Item2;
+			yield return entityAction.ResolveEntityAction(entityTile, t, x => damageTaken += x);
 		}
 		// We check for probe death after this phase before any other attacks
 		if (damageTaken >= probeHP && !invincible)
@@ -157,7 +157,7 @@ public class Tool_Probe : Tool
 		{
 			Tile entityTile = attack.Item1;
 			EntityAction entityAction = attack.Item2;
-			yield return entityAction.ResolveEntityAction(entityTile, t, x => damageTaken += x); ;
+			yield return entityAction.ResolveEntityAction(entityTile, t, x => damageTaken += x);
 		}
 
 		// Land on tile and see if that killed the probe

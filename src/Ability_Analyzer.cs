@@ -24,7 +24,7 @@ public class Ability_Analyzer : Ability
 
 		// Throws if no safe unrevealed tile is left, because Range(0,0) returns 0 on an empty
 		// list.
-		interestingTiles[UnityEngine.Random.Range(0, interestingTiles.Count)].DisplayUpperHighlight(sprite, analyzerHighlightData) ;
+		interestingTiles[UnityEngine.Random.Range(0, interestingTiles.Count)].DisplayUpperHighlight(sprite, analyzerHighlightData);
 	}
 	
 	private InfoPanelData analyzerHighlightData = new InfoPanelData(

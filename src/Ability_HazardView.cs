@@ -17,7 +17,7 @@ public class Ability_HazardView : Ability
 			{
 				if (attacker.IsInActionRange(tile))
 				{
-					tile.DisplayLowerHighlight(); ;
+					tile.DisplayLowerHighlight();
 				}
 			}
 		}

@@ -15,7 +15,7 @@ public class Ability_TerrainMap : Ability
         var rnd = new System.Random();
         // Shuffles by random sort key and keeps at most four; with fewer candidates every one is
         // revealed, with none nothing happens.
-        foreach (Tile t in tiles.OrderBy<Tile, int>(x => rnd.Next()).Take<Tile>(4).ToList<Tile>())
+        foreach (Tile t in tiles.OrderBy(x => rnd.Next()).Take(4).ToList())
         {
             t.ChainReveal(false);
         }

@@ -108,7 +108,7 @@ public class EquipmentButton : MonoBehaviour
                 if (equipment.maxCooldown > 0)
                 {
                     // Fill is the share of cooldown left, e.g. 1 of 3 turns gives 0.33.
-                    cooldownFill.fillAmount = (float)equipment.cooldown / (float)equipment.maxCooldown;
+                    cooldownFill.fillAmount = (float)equipment.cooldown / equipment.maxCooldown;
                 }
                 else
                 {

@@ -266,9 +266,9 @@ public class Minefield : MonoBehaviour, IService
                 // Vertical puts the mine in column darkMineLine (x fixed), horizontal in row
                 // darkMineLine (y fixed).
                 if (isDarkMineLineVertical)
-                    i = Random.Range(0, 10) * 10 + darkMineLine;
+                    i = Random.Range(0, GRID_HEIGHT) * GRID_WIDTH + darkMineLine;
                 else
-                    i = Random.Range(0, 10) + darkMineLine * 10;
+                    i = Random.Range(0, GRID_WIDTH) + darkMineLine * GRID_WIDTH;
             }
             else
             {
@@ -438,8 +438,7 @@ public class Minefield : MonoBehaviour, IService
 
         if (x > 0) results.Add(GetTileFromCoords(x - 1, y));
         if (x < GRID_WIDTH - 1) results.Add(GetTileFromCoords(x + 1, y));
-        // 9 is GRID_HEIGHT - 1, the bottom row.
-        if (y < 9)
+        if (y < GRID_HEIGHT - 1)
         {
             if (x > 0) results.Add(GetTileFromCoords(x - 1, y + 1));
             results.Add(GetTileFromCoords(x, y + 1));

@@ -32,7 +32,7 @@ public class ProximityMineLogic : EntityLogic
     {
         // Index 0 is the detecting attack; once it fires, the mine swaps to its armed attack at
         // index 1.
-        if (state == 0 && action == tile.entitySO.attackEffects[0])
+        if (state == ProximityMineState.DETECTING && action == tile.entitySO.attackEffects[0])
         {
             SetState(ProximityMineState.ARMED);
             tile.SetAttackEffect(tile.entitySO.attackEffects[1]);
